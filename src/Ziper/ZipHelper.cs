@@ -1,0 +1,129 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.IO.Packaging;
+
+namespace Ziper
+{
+    public class ZipHelper
+    {
+        public static void ZipDirectory(string sourceDir, string destinyFile)
+        {
+            ArrayList assemblies = GenerateFileList(sourceDir);
+            ZipPackage myPackage = (ZipPackage)Package.Open(destinyFile, FileMode.OpenOrCreate);
+
+            foreach (string fileAssem in assemblies)
+            {
+                string file1 = fileAssem.Remove(0, sourceDir.Length);
+                file1 = file1.Replace("\\", "/");
+
+                PackagePart part = myPackage.CreatePart(new Uri(file1, UriKind.Relative), "", CompressionOption.Normal);
+
+                using (FileStream objFileStrm = new FileStream(fileAssem, FileMode.Open, FileAccess.Read))
+                {
+                    CopyStream(objFileStrm, part.GetStream());
+                }
+
+            }
+
+            myPackage.Flush();
+            myPackage.Close();
+        }
+
+        public static void UnZipFile(string sourceZipFile, string destinyFolder)
+        {
+            Package myPackage = Package.Open(sourceZipFile, FileMode.Open, FileAccess.ReadWrite);
+
+            if (!Directory.Exists(destinyFolder))
+            {
+                Directory.CreateDirectory(destinyFolder);
+            }
+
+            foreach (ZipPackagePart contentFile in myPackage.GetParts())
+            {
+                CreateFile(destinyFolder, contentFile);
+            }
+
+            myPackage.Flush();
+            myPackage.Close();
+        }
+
+        public static void CopyStream(Stream input, Stream output)
+        {
+            int readCount = 0;
+            byte[] bytesForRead = new byte[4096];
+
+            while ((readCount = input.Read(bytesForRead, 0, bytesForRead.Length)) > 0)
+            {
+                output.Write(bytesForRead, 0, readCount);
+            }
+        }
+
+        private static ArrayList GenerateFileList(string Dir)
+        {
+            var fils = new ArrayList();
+            bool empty = true;
+            foreach (string file in Directory.GetFiles(Dir))
+            {
+                fils.Add(file);
+                empty = false;
+            }
+
+            if (empty && Directory.GetDirectories(Dir).Length == 0)
+            {
+                fils.Add(Dir + "/");
+            }
+
+            foreach (string dirs in Directory.GetDirectories(Dir))
+            {
+                fils.AddRange(GenerateFileList(dirs));
+            }
+
+            return fils;
+        }
+
+        private static void CreateFile(string rootFolder, ZipPackagePart contentFile)
+        {
+            string relativeFile = string.Empty;
+
+            //Replace '/' to current platform separator char
+            relativeFile = contentFile.Uri.OriginalString.Replace('/', Path.DirectorySeparatorChar);
+
+            //Trim '\' if its contains
+            if (relativeFile.StartsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                relativeFile = relativeFile.TrimStart(new char[] { Path.DirectorySeparatorChar });
+            }
+
+            //Combine with root folder
+            relativeFile = Path.Combine(rootFolder, relativeFile);
+
+            //The combined path must stay inside the root folder
+            string rootFullPath = Path.GetFullPath(rootFolder);
+            if (!rootFullPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                rootFullPath += Path.DirectorySeparatorChar;
+            }
+
+            string fileFullPath = Path.GetFullPath(relativeFile);
+            if (!fileFullPath.StartsWith(rootFullPath, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new IOException("Package entry '" + contentFile.Uri.OriginalString + "' is outside of the destination folder.");
+            }
+
+            if (!Directory.Exists(Path.GetDirectoryName(relativeFile)))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(relativeFile));
+            }
+
+
+            FileStream outStream = File.Create(relativeFile);
+            outStream.Close();
+
+            byte[] bytesForWrite = new byte[contentFile.GetStream().Length];
+            contentFile.GetStream().Read(bytesForWrite, 0, bytesForWrite.Length);
+
+            File.WriteAllBytes(relativeFile, bytesForWrite);
+        }
+    }
+}
