@@ -3,7 +3,7 @@ using System.Collections;
 using System.IO;
 using System.IO.Packaging;
 
-namespace Ziper
+namespace Updater.Ziper
 {
     public class ZipHelper
     {
