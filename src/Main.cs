@@ -147,7 +147,7 @@ namespace Updater
             finally
             {
                 Logger.Log.Info("Closing App...\r\n");
-                Application.Exit();
+                this.Invoke(new Action(() => Application.Exit()));
             }
         }
         
