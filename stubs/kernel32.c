@@ -24,12 +24,7 @@ void *CreateMutex(void *attributes, int initialOwner, const char *name)
     int fd = open(path, O_RDWR | O_CREAT | O_CLOEXEC, 0666);
     if (fd < 0)
         return 0;
-    if (flock(fd, LOCK_EX | LOCK_NB) != 0)
-    {
-        errno = ERROR_ALREADY_EXISTS;
-        return (void *)(intptr_t)fd;
-    }
-    errno = 0;
+    errno = flock(fd, LOCK_EX | LOCK_NB) != 0 ? ERROR_ALREADY_EXISTS : 0;
     return (void *)(intptr_t)fd;
 }
 
