@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 
 namespace Updater
 {
@@ -84,6 +85,8 @@ namespace Updater
 
                 while (_cancelComplete == false && _dloadInProcess)
                 {
+                    // the download thread may be waiting on this thread to show its progress
+                    Application.DoEvents();
                     Thread.Sleep(100);
                 }
             }

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Updater.Tests
@@ -23,11 +25,15 @@ namespace Updater.Tests
             var started = new ManualResetEventSlim();
             var done = new ManualResetEventSlim();
             int events = 0;
+            bool shown = false;
+            // the progress is shown on the thread that cancels, as the form does
+            var form = new Control();
+            form.CreateControl();
             DownloadFileProgressHandler hold = e =>
             {
                 events++;
                 started.Set();
-                for (int i = 0; i < 3000 && !Tools._cancelDownload; i++) Thread.Sleep(10);
+                shown = form.BeginInvoke(new Action(() => { })).AsyncWaitHandle.WaitOne(10000);
             };
             Tools.ReturnResult finished = () => done.Set();
             Tools.DownloadProgress += hold;
@@ -47,6 +53,7 @@ namespace Updater.Tests
 
             Assert.Equal("User cancelled", Tools.GetFileFromFTPResult);
             Assert.Equal(1, events);
+            Assert.True(shown);
             Assert.False(File.Exists(Tools.resFileName));
         }
 
