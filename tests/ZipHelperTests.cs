@@ -11,6 +11,7 @@ namespace Updater.Tests
         {
             string source = FtpServer.TempFolder();
             Directory.CreateDirectory(Path.Combine(source, "sub"));
+            Directory.CreateDirectory(Path.Combine(source, "empty"));
             File.WriteAllText(Path.Combine(source, "a.txt"), "first");
             File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "second");
             string zip = Path.Combine(FtpServer.TempFolder(), "update.zip");

@@ -10,42 +10,48 @@ namespace Updater.Ziper
         public static void ZipDirectory(string sourceDir, string destinyFile)
         {
             ArrayList assemblies = GenerateFileList(sourceDir);
-            ZipPackage myPackage = (ZipPackage)Package.Open(destinyFile, FileMode.OpenOrCreate);
-
-            foreach (string fileAssem in assemblies)
+            using (ZipPackage myPackage = (ZipPackage)Package.Open(destinyFile, FileMode.OpenOrCreate))
             {
-                string file1 = fileAssem.Remove(0, sourceDir.Length);
-                file1 = file1.Replace("\\", "/");
-
-                PackagePart part = myPackage.CreatePart(new Uri(file1, UriKind.Relative), "", CompressionOption.Normal);
-
-                using (FileStream objFileStrm = new FileStream(fileAssem, FileMode.Open, FileAccess.Read))
+                foreach (string fileAssem in assemblies)
                 {
-                    CopyStream(objFileStrm, part.GetStream());
+                    //An empty folder is listed with a trailing '/', and a package holds no folders
+                    if (fileAssem.EndsWith("/"))
+                    {
+                        continue;
+                    }
+
+                    string file1 = fileAssem.Remove(0, sourceDir.TrimEnd('\\', '/').Length);
+                    file1 = file1.Replace("\\", "/");
+
+                    PackagePart part = myPackage.CreatePart(new Uri(file1, UriKind.Relative), "", CompressionOption.Normal);
+
+                    using (FileStream objFileStrm = new FileStream(fileAssem, FileMode.Open, FileAccess.Read))
+                    {
+                        CopyStream(objFileStrm, part.GetStream());
+                    }
+
                 }
 
+                myPackage.Flush();
             }
-
-            myPackage.Flush();
-            myPackage.Close();
         }
 
         public static void UnZipFile(string sourceZipFile, string destinyFolder)
         {
-            Package myPackage = Package.Open(sourceZipFile, FileMode.Open, FileAccess.ReadWrite);
-
-            if (!Directory.Exists(destinyFolder))
+            using (Package myPackage = Package.Open(sourceZipFile, FileMode.Open, FileAccess.ReadWrite))
             {
-                Directory.CreateDirectory(destinyFolder);
-            }
+                if (!Directory.Exists(destinyFolder))
+                {
+                    Directory.CreateDirectory(destinyFolder);
+                }
 
-            foreach (ZipPackagePart contentFile in myPackage.GetParts())
-            {
-                CreateFile(destinyFolder, contentFile);
-            }
+                foreach (ZipPackagePart contentFile in myPackage.GetParts())
+                {
+                    CreateFile(destinyFolder, contentFile);
+                }
 
-            myPackage.Flush();
-            myPackage.Close();
+                myPackage.Flush();
+            }
         }
 
         public static void CopyStream(Stream input, Stream output)
@@ -117,13 +123,11 @@ namespace Updater.Ziper
             }
 
 
-            FileStream outStream = File.Create(relativeFile);
-            outStream.Close();
-
-            byte[] bytesForWrite = new byte[contentFile.GetStream().Length];
-            contentFile.GetStream().Read(bytesForWrite, 0, bytesForWrite.Length);
-
-            File.WriteAllBytes(relativeFile, bytesForWrite);
+            using (FileStream outStream = File.Create(relativeFile))
+            using (Stream partStream = contentFile.GetStream())
+            {
+                CopyStream(partStream, outStream);
+            }
         }
     }
 }
