@@ -22,6 +22,7 @@ namespace Updater
                      string szProxyCredentials)
         {
             string result;
+            FtpWebResponse response = null;
 
             try
             {
@@ -37,7 +38,7 @@ namespace Updater
 
                 if (szCredentials != null)
                 {
-                    string[] creds = szCredentials.Split(':');
+                    string[] creds = szCredentials.Split(new[] { ':' }, 2);
                     request.Credentials = new NetworkCredential(creds[0], creds[1]);
                 }
 
@@ -46,14 +47,14 @@ namespace Updater
                     WebProxy proxy = new WebProxy(szProxy);
                     if (szProxyCredentials != null)
                     {
-                        string[] creds = szProxyCredentials.Split(':');
+                        string[] creds = szProxyCredentials.Split(new[] { ':' }, 2);
                         proxy.Credentials = new NetworkCredential(creds[0], creds[1]);
                     }
                     request.Proxy = proxy;
                 }
 
                 // Send the ftp request
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+                response = (FtpWebResponse)request.GetResponse();
                 Logger.Log.Info(string.Format("Response status: {0} [{1}]", response.StatusCode, response.StatusDescription));
                 long bytesRecvdTotal = 0;
                 long total = response.ContentLength;
@@ -111,6 +112,8 @@ namespace Updater
             }
             catch (Exception ex)
             {
+                if (response != null)
+                    response.Close();
                 return "Error: " + ex.Message + "\nStack:" + ex.StackTrace;
             }
             finally

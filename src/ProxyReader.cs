@@ -20,9 +20,10 @@ namespace Updater
             {
                 ProxyXml p = new ProxyXml();
                 XmlSerializer ser = new XmlSerializer(typeof(ProxyXml));
-                FileStream fs = new FileStream(FileName, FileMode.Open);
-
-                p = (ProxyXml)ser.Deserialize(fs);
+                using (FileStream fs = new FileStream(FileName, FileMode.Open))
+                {
+                    p = (ProxyXml)ser.Deserialize(fs);
+                }
 
                 ProxyEnabled = Convert.ToBoolean(p.Enabled);
                 ProxyServer = p.Server;
@@ -30,8 +31,6 @@ namespace Updater
                 ProxyUsername = p.Username;
                 ProxyPassword = p.Password;
                 ProxyAuth = Convert.ToBoolean(p.Auth);
-
-                fs.Close();
             }
             catch (Exception ex)
             {
