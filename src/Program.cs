@@ -77,9 +77,8 @@ namespace Updater
                 int uError = Marshal.GetLastWin32Error();
                 if (uError != 0)
                 {
-                    // 183 is the Win32 "already exists" code, meaning another copy holds the
-                    // mutex.
-                    if (uError == 183)
+                    // The mutex already exists, meaning another copy holds it.
+                    if (uError == Win32Calls.ERROR_ALREADY_EXISTS)
                     {
                         throw new Exception("Приложение уже запущено!");
                     }
