@@ -16,7 +16,7 @@ namespace Updater
         public static void Main()
         {
             var mutex = new IntPtr(0);
-            var errorCode = new IntPtr(0);
+            var mutexAttributes = new IntPtr(0);
             AppDomain.CurrentDomain.UnhandledException +=
                 CurrentDomain_UnhandledException;
             try
@@ -52,13 +52,13 @@ namespace Updater
                 // clears the download folder.
                 if (args.Length != 4)
                 {
-                    string x = "";
+                    string argList = "";
                     for (int i = 0; i <= args.Length - 1; i++)
                     {
-                        x = x + args[i] + "\r\n";
+                        argList = argList + args[i] + "\r\n";
                     }
                     throw new Exception("Number of required arguments is wrong: " +
-                                        args.Length.ToString() + "\r\n" + x);
+                                        args.Length.ToString() + "\r\n" + argList);
                 }
                 // If the process id does not parse, TryParse leaves Tools.PID at zero instead of
                 // failing.
@@ -67,7 +67,7 @@ namespace Updater
                 Tools.StartApp = args[3];
                 // The mutex is created with initial ownership, and its name is shared by every
                 // running copy.
-                mutex = Win32Calls.CreateMutex(errorCode, true, "RENSARIXUpdaterMutexID");
+                mutex = Win32Calls.CreateMutex(mutexAttributes, true, "RENSARIXUpdaterMutexID");
                 if (mutex == IntPtr.Zero)
                 {
                     throw new Exception("CreateMutex() failed");
