@@ -10,7 +10,7 @@ namespace Updater.Ziper
         public static void ZipDirectory(string sourceDir, string destinyFile)
         {
             ArrayList assemblies = GenerateFileList(sourceDir);
-            using (ZipPackage myPackage = (ZipPackage)Package.Open(destinyFile, FileMode.OpenOrCreate))
+            using (Package myPackage = Package.Open(destinyFile, FileMode.OpenOrCreate))
             {
                 foreach (string fileAssem in assemblies)
                 {
