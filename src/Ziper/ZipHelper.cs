@@ -7,25 +7,25 @@ namespace Updater.Ziper
 {
     public class ZipHelper
     {
-        public static void ZipDirectory(string sourceDir, string destinyFile)
+        public static void ZipDirectory(string sourceDir, string destinationFile)
         {
-            ArrayList assemblies = GenerateFileList(sourceDir);
-            using (Package myPackage = Package.Open(destinyFile, FileMode.OpenOrCreate))
+            ArrayList files = GenerateFileList(sourceDir);
+            using (Package myPackage = Package.Open(destinationFile, FileMode.OpenOrCreate))
             {
-                foreach (string fileAssem in assemblies)
+                foreach (string file in files)
                 {
                     //An empty folder is listed with a trailing '/', and a package holds no folders
-                    if (fileAssem.EndsWith("/"))
+                    if (file.EndsWith("/"))
                     {
                         continue;
                     }
 
-                    string file1 = fileAssem.Remove(0, sourceDir.TrimEnd('\\', '/').Length);
-                    file1 = file1.Replace("\\", "/");
+                    string partName = file.Remove(0, sourceDir.TrimEnd('\\', '/').Length);
+                    partName = partName.Replace("\\", "/");
 
-                    PackagePart part = myPackage.CreatePart(new Uri(file1, UriKind.Relative), "", CompressionOption.Normal);
+                    PackagePart part = myPackage.CreatePart(new Uri(partName, UriKind.Relative), "", CompressionOption.Normal);
 
-                    using (FileStream objFileStrm = new FileStream(fileAssem, FileMode.Open, FileAccess.Read))
+                    using (FileStream objFileStrm = new FileStream(file, FileMode.Open, FileAccess.Read))
                     {
                         CopyStream(objFileStrm, part.GetStream());
                     }
@@ -36,18 +36,18 @@ namespace Updater.Ziper
             }
         }
 
-        public static void UnZipFile(string sourceZipFile, string destinyFolder)
+        public static void UnZipFile(string sourceZipFile, string destinationFolder)
         {
             using (Package myPackage = Package.Open(sourceZipFile, FileMode.Open, FileAccess.ReadWrite))
             {
-                if (!Directory.Exists(destinyFolder))
+                if (!Directory.Exists(destinationFolder))
                 {
-                    Directory.CreateDirectory(destinyFolder);
+                    Directory.CreateDirectory(destinationFolder);
                 }
 
                 foreach (ZipPackagePart contentFile in myPackage.GetParts())
                 {
-                    CreateFile(destinyFolder, contentFile);
+                    CreateFile(destinationFolder, contentFile);
                 }
 
                 myPackage.Flush();
@@ -67,25 +67,25 @@ namespace Updater.Ziper
 
         private static ArrayList GenerateFileList(string Dir)
         {
-            var fils = new ArrayList();
+            var files = new ArrayList();
             bool empty = true;
             foreach (string file in Directory.GetFiles(Dir))
             {
-                fils.Add(file);
+                files.Add(file);
                 empty = false;
             }
 
             if (empty && Directory.GetDirectories(Dir).Length == 0)
             {
-                fils.Add(Dir + "/");
+                files.Add(Dir + "/");
             }
 
-            foreach (string dirs in Directory.GetDirectories(Dir))
+            foreach (string subDir in Directory.GetDirectories(Dir))
             {
-                fils.AddRange(GenerateFileList(dirs));
+                files.AddRange(GenerateFileList(subDir));
             }
 
-            return fils;
+            return files;
         }
 
         private static void CreateFile(string rootFolder, ZipPackagePart contentFile)
