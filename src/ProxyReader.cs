@@ -18,7 +18,7 @@ namespace Updater
         {
             try
             {
-                ProxyXml p = new ProxyXml();
+                ProxyXml p;
                 XmlSerializer ser = new XmlSerializer(typeof(ProxyXml));
                 using (FileStream fs = new FileStream(FileName, FileMode.Open))
                 {
