@@ -103,7 +103,7 @@ namespace Updater
         private void RunThread(ThreadStart proc, Tools.ReturnResult returnresult)
         {
             Thread thr = new Thread(proc);      // запускаем  в еще 1-м потоке
-            Tools.PubEvent += new Tools.ReturnResult(returnresult);
+            Tools.PubEvent += returnresult;
             thr.IsBackground = true;
             thr.Start();
         }
