@@ -79,7 +79,7 @@ namespace Updater
         {
             RunThread(proc, new Tools.ReturnResult(() =>
             {
-                this.Invoke(new EventHandler((e, l) =>
+                this.Invoke(new EventHandler((sender, args) =>
                 {
                     if (Tools.GetFileFromFTPResult == FtpStatusCode.CommandOK.ToString() ||
                         Tools.GetFileFromFTPResult == FtpStatusCode.ClosingData.ToString() ||
