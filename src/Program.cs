@@ -15,8 +15,8 @@ namespace Updater
         [STAThread]
         public static void Main()
         {
-            var mutex = new IntPtr(0);
-            var mutexAttributes = new IntPtr(0);
+            var mutex = IntPtr.Zero;
+            var mutexAttributes = IntPtr.Zero;
             AppDomain.CurrentDomain.UnhandledException +=
                 CurrentDomain_UnhandledException;
             try
